@@ -1,0 +1,195 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GlgpsRunDll.Tests
+{
+    /// <summary>
+    /// Drives Form1 as a user does, with the paths stored under the program's registry key. Each test
+    /// restores the stored values.
+    /// </summary>
+    public class Form1Tests : IDisposable
+    {
+        static readonly string[] Names = { "XMLPATH", "BCMGNSSDLLPATH", "RUNDLLPATH" };
+        const string Key = "SOFTWARE\\Minetia\\GlgpsRunDll";
+        readonly object[] stored;
+        readonly string dir;
+        readonly string config;
+        readonly string dll;
+
+        public Form1Tests()
+        {
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Key))
+            {
+                stored = Names.Select(n => key.GetValue(n)).ToArray();
+            }
+            dir = Path.Combine(Path.GetTempPath(), "glgps" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            config = Path.Combine(dir, "BcmGnssConfig.xml");
+            dll = Path.Combine(dir, "BcmGnss.dll");
+            WriteConfig(config, "Periodic", "Factory");
+            File.WriteAllText(dll, "");
+        }
+
+        public void Dispose()
+        {
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Key))
+            {
+                for (int i = 0; i < Names.Length; i++)
+                {
+                    if (stored[i] == null) key.DeleteValue(Names[i], false);
+                    else key.SetValue(Names[i], stored[i]);
+                }
+            }
+            Directory.Delete(dir, true);
+        }
+
+        static void WriteConfig(string path, params string[] jobs)
+        {
+            File.WriteAllText(path, "<glgps xmlns=\"http://www.glpals.com/\"><hal/><gll/>"
+                + string.Concat(jobs.Select(j => "<job id=\"" + j + "\"><task/></job>")) + "</glgps>");
+        }
+
+        /// <summary>
+        /// The form as the program opens it, with this test's config and DLL stored.
+        /// </summary>
+        Form1 OpenForm()
+        {
+            var registry = new Registry();
+            registry.WriteXmlPath(config);
+            registry.WriteBcmGnssDllPath(dll);
+            var form = new Form1();
+            // A button clicks only while it can be seen.
+            form.Show();
+            return form;
+        }
+
+        static T Find<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        static string[] Jobs(Form form)
+        {
+            return Find<ComboBox>(form, "comboBoxJobs").Items.Cast<string>().ToArray();
+        }
+
+        /// <summary>
+        /// Pumps the form's messages, as Application.Run would, until the condition holds or 10 s pass.
+        /// </summary>
+        static bool WaitFor(Func<bool> condition)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.ElapsedMilliseconds < 10000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// Clicks a "..." button and answers its file dialog as a user does: types the path, presses Open.
+        /// </summary>
+        static void Browse(Form form, string button, string path)
+        {
+            var answer = new System.Windows.Forms.Timer { Interval = 200 };
+            answer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                answer.Stop();
+                dialog.ActiveControl.Text = path;
+                ((IButtonControl)dialog.AcceptButton).PerformClick();
+            };
+            answer.Start();
+            Find<Button>(form, button).PerformClick();
+        }
+
+        [Fact]
+        public void StartUpReadsTheStoredPathsAndListsTheConfigsJobs()
+        {
+            Form1 form = OpenForm();
+
+            Assert.Equal(config, Find<TextBox>(form, "textBoxXML").Text);
+            Assert.Equal(dll, Find<TextBox>(form, "textBoxBcmGnssDLL").Text);
+            Assert.Equal(new[] { "Periodic", "Factory" }, Jobs(form));
+
+            File.Delete(dll);
+            Assert.EndsWith("\\drivers\\UMDF\\BcmGnss.dll", Find<TextBox>(OpenForm(), "textBoxBcmGnssDLL").Text);
+        }
+
+        [Fact]
+        public void ReloadListsAChangedFilesJobsAndKeepsThemForAFileThatCantBeRead()
+        {
+            Form1 form = OpenForm();
+            Button reload = Find<Button>(form, "buttonReload");
+
+            WriteConfig(config, "Tracking");
+            reload.PerformClick();
+            Assert.Equal(new[] { "Tracking" }, Jobs(form));
+
+            File.WriteAllText(config, "<glgps");
+            reload.PerformClick();
+            Assert.Equal(new[] { "Tracking" }, Jobs(form));
+        }
+
+        [Fact]
+        public void OpenHandsTheConfigToTheShell()
+        {
+            string opened = Path.Combine(dir, "opened");
+            string xdgOpen = Path.Combine(dir, "xdg-open");
+            File.WriteAllText(xdgOpen, "#!/bin/sh\necho \"$@\" > " + opened + "\n");
+            Process.Start("chmod", "+x " + xdgOpen).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+            try
+            {
+                Form1 form = OpenForm();
+                Find<Button>(form, "buttonOpenXML").PerformClick();
+
+                Assert.True(WaitFor(() => File.Exists(opened) && File.ReadAllText(opened).Length > 0));
+                Assert.Equal(config, File.ReadAllText(opened).Trim());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        [Fact]
+        public void BrowsingForTheConfigListsItsJobsAndStoresThePath()
+        {
+            Form1 form = OpenForm();
+            string other = Path.Combine(dir, "other.xml");
+            WriteConfig(other, "Tracking");
+
+            Browse(form, "buttonBrowseXML", other);
+
+            Assert.Equal(new[] { "Tracking" }, Jobs(form));
+            Assert.Equal(other, new Registry().GetXmlPath());
+        }
+
+        [Fact]
+        public void BrowsingForTheDriverDllStoresThePath()
+        {
+            Form1 form = OpenForm();
+            string other = Path.Combine(dir, "other.dll");
+            File.WriteAllText(other, "");
+
+            Browse(form, "buttonBrowseBcmGnssDLL", other);
+
+            Assert.Equal(other, Find<TextBox>(form, "textBoxBcmGnssDLL").Text);
+            Assert.Equal(other, new Registry().GetBcmGnssDllPath());
+        }
+    }
+}
