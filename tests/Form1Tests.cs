@@ -14,8 +14,9 @@ using Xunit;
 namespace GlgpsRunDll.Tests
 {
     /// <summary>
-    /// Drives Form1 as a user does, with the paths stored under the program's registry key. Each test
-    /// restores the stored values.
+    /// Drives Form1 as a user does, with the paths stored under the program's registry key and the
+    /// stand-in runner rundll32.exe built beside the tests. Each test restores the stored values and
+    /// ends the runners it started.
     /// </summary>
     public class Form1Tests : IDisposable
     {
@@ -25,6 +26,7 @@ namespace GlgpsRunDll.Tests
         readonly string dir;
         readonly string config;
         readonly string dll;
+        readonly string runner = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rundll32.exe");
 
         public Form1Tests()
         {
@@ -42,6 +44,10 @@ namespace GlgpsRunDll.Tests
 
         public void Dispose()
         {
+            foreach (int pid in Runners(dir))
+            {
+                Process.GetProcessById(pid).Kill();
+            }
             using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Key))
             {
                 for (int i = 0; i < Names.Length; i++)
@@ -95,6 +101,34 @@ namespace GlgpsRunDll.Tests
                 Thread.Sleep(20);
             }
             return condition();
+        }
+
+        /// <summary>
+        /// The ids of the live processes whose command line names the folder.
+        /// </summary>
+        static int[] Runners(string folder)
+        {
+            return Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(n => n.All(char.IsDigit))
+                .Where(n => { try { return File.ReadAllText("/proc/" + n + "/cmdline").Contains(folder); } catch (IOException) { return false; } })
+                .Select(int.Parse).ToArray();
+        }
+
+        static string CommandLine(int pid)
+        {
+            return File.ReadAllText("/proc/" + pid + "/cmdline").TrimEnd('\0').Replace('\0', ' ');
+        }
+
+        /// <summary>
+        /// Shows the form, sets the runner as typed into its box, and clicks Start.
+        /// </summary>
+        Form1 Start(Action<Form1> before = null)
+        {
+            Form1 form = OpenForm();
+            Find<TextBox>(form, "textBoxRunDLL").Text = runner;
+            Find<ComboBox>(form, "comboBoxJobs").SelectedIndex = 0;
+            if (before != null) before(form);
+            Find<Button>(form, "buttonStartStop").PerformClick();
+            return form;
         }
 
         /// <summary>
@@ -190,6 +224,81 @@ namespace GlgpsRunDll.Tests
 
             Assert.Equal(other, Find<TextBox>(form, "textBoxBcmGnssDLL").Text);
             Assert.Equal(other, new Registry().GetBcmGnssDllPath());
+        }
+
+        [Fact]
+        public void StartRunsTheJobAndReportsItRunning()
+        {
+            Form1 form = Start();
+
+            Assert.True(WaitFor(() => Runners(dir).Length == 1));
+            string command = runner + " " + dll + " glgps_main " + config + " Periodic";
+            Assert.Equal(command, CommandLine(Runners(dir)[0]));
+            Assert.Equal(command, form.Text);
+            Assert.False(Find<Button>(form, "buttonStartStop").Enabled);
+            Assert.True(Find<Button>(form, "buttonKill").Enabled);
+            Assert.True(WaitFor(() => Find<TextBox>(form, "textBoxIdle").Text.Contains("RunDll is Running")));
+        }
+
+        [Fact]
+        public void StartDoesNothingWhileAFileIsMissing()
+        {
+            Form1 form = Start(f => File.Delete(dll));
+
+            Thread.Sleep(500);
+            Assert.Empty(Runners(dir));
+            Assert.Equal("GlgpsRunDll", form.Text);
+            Assert.True(Find<Button>(form, "buttonStartStop").Enabled);
+            Assert.False(Find<Button>(form, "buttonKill").Enabled);
+        }
+
+        [Fact]
+        public void KillEndsTheRunnerSendsQuitAndResetsTheButtons()
+        {
+            using (var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 18724)))
+            {
+                Form1 form = Start();
+                Assert.True(WaitFor(() => Runners(dir).Length == 1));
+
+                Find<Button>(form, "buttonKill").PerformClick();
+
+                Assert.True(WaitFor(() => Runners(dir).Length == 0));
+                Assert.Contains("Command line: " + runner + " " + dll, Find<TextBox>(form, "textBoxInfo").Text);
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                Assert.Equal("$pglirm,quit", Encoding.ASCII.GetString(listener.Receive(ref from)));
+                Assert.True(Find<Button>(form, "buttonStartStop").Enabled);
+                Assert.False(Find<Button>(form, "buttonKill").Enabled);
+                Assert.True(WaitFor(() => Find<TextBox>(form, "textBoxIdle").Text.EndsWith("RunDll is not Running\n")));
+            }
+        }
+
+        [Fact]
+        public void ForceKillEndsOnlyRunnersOfBcmGnssConfigXml()
+        {
+            string other = Path.Combine(dir, "other.xml");
+            File.Copy(config, other);
+            Process.Start(runner, dll + " glgps_main " + config + " Periodic");
+            Process.Start(runner, dll + " glgps_main " + other + " Periodic");
+            Assert.True(WaitFor(() => Runners(dir).Length == 2));
+            Form1 form = OpenForm();
+
+            Find<Button>(form, "buttonForceKill").PerformClick();
+
+            Assert.True(WaitFor(() => Runners(dir).Length == 1));
+            Assert.Contains(other, CommandLine(Runners(dir)[0]));
+        }
+
+        [Fact]
+        public void KillEndsTheRunnerItStartedWhateverItsConfigIsNamed()
+        {
+            string other = Path.Combine(dir, "other.xml");
+            File.Copy(config, other);
+            Form1 form = Start(f => Find<TextBox>(f, "textBoxXML").Text = other);
+            Assert.True(WaitFor(() => Runners(dir).Length == 1));
+
+            Find<Button>(form, "buttonKill").PerformClick();
+
+            Assert.True(WaitFor(() => Runners(dir).Length == 0));
         }
     }
 }
