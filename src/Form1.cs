@@ -509,7 +509,8 @@ namespace GlgpsRunDll
                     strJobName);
 
                 // State 5 is ignored by the callback; the first tick is immediate, then every 1000
-                // ms.
+                // ms. The timer of an earlier start is stopped, so that one line is added a second.
+                if (timer != null) timer.Dispose();
                 timer = new System.Threading.Timer(TimerCallback, 5, 0, 1000);
 
                 // Create a new thread to run RunDll.

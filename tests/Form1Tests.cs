@@ -300,5 +300,24 @@ namespace GlgpsRunDll.Tests
 
             Assert.True(WaitFor(() => Runners(dir).Length == 0));
         }
+
+        [Fact]
+        public void ASecondStartStillReportsOnceASecond()
+        {
+            Form1 form = Start();
+            Assert.True(WaitFor(() => Runners(dir).Length == 1));
+            Find<Button>(form, "buttonKill").PerformClick();
+            Assert.True(WaitFor(() => Runners(dir).Length == 0));
+            Find<Button>(form, "buttonStartStop").PerformClick();
+            Assert.True(WaitFor(() => Runners(dir).Length == 1));
+            TextBox status = Find<TextBox>(form, "textBoxIdle");
+            var clock = Stopwatch.StartNew();
+            WaitFor(() => clock.ElapsedMilliseconds > 1500);
+            status.Clear();
+
+            WaitFor(() => clock.ElapsedMilliseconds > 5500);
+
+            Assert.InRange(status.Lines.Count(l => l.Length > 0), 3, 5);
+        }
     }
 }
