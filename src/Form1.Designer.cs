@@ -134,6 +134,7 @@ namespace GlgpsRunDll
             this.comboBoxJobs.Size = new System.Drawing.Size(313, 21);
             this.comboBoxJobs.TabIndex = 7;
             this.comboBoxJobs.SelectedIndexChanged += new System.EventHandler(this.comboBoxJobs_SelectedIndexChanged);
+            this.comboBoxJobs.TextChanged += new System.EventHandler(this.comboBoxJobs_TextChanged);
             // 
             // label3
             // 

@@ -454,8 +454,8 @@ namespace GlgpsRunDll
         private void buttonStartStop_Click(object sender, EventArgs e)
         {
             MethodInvoker methodInvokerDelegate = null;
-            // The combo text is read only while no job is set; once a job is chosen, that choice
-            // is kept.
+            // A job picked from the list or typed into the box is kept by the combo's handlers; the
+            // box is read here only while no job is set.
             if (String.IsNullOrEmpty(strJobName))
             {
                 strJobName = comboBoxJobs.Text;

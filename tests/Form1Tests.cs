@@ -302,6 +302,15 @@ namespace GlgpsRunDll.Tests
         }
 
         [Fact]
+        public void StartRunsAJobNameTypedOverThePickedOne()
+        {
+            Start(f => Find<ComboBox>(f, "comboBoxJobs").Text = "Typed");
+
+            Assert.True(WaitFor(() => Runners(dir).Length == 1));
+            Assert.EndsWith(" glgps_main " + config + " Typed", CommandLine(Runners(dir)[0]));
+        }
+
+        [Fact]
         public void ASecondStartStillReportsOnceASecond()
         {
             Form1 form = Start();
