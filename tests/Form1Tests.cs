@@ -20,7 +20,7 @@ namespace GlgpsRunDll.Tests
     /// </summary>
     public class Form1Tests : IDisposable
     {
-        static readonly string[] Names = { "XMLPATH", "BCMGNSSDLLPATH", "RUNDLLPATH" };
+        static readonly string[] Names = { "XMLPATH", "BCMGNSSDLLPATH" };
         const string Key = "SOFTWARE\\Minetia\\GlgpsRunDll";
         readonly object[] stored;
         readonly string dir;
