@@ -298,9 +298,10 @@ namespace GlgpsRunDll
                 string strExec = strRunDllPath;
 
                 process.StartInfo.FileName = strExec;
-                // With example values this gives " C:\x\a.dll glgps_main C:\x\cfg.xml Periodic",
-                // with the entry point between the DLL and the config path.
-                process.StartInfo.Arguments = String.Format(" {0} glgps_main {1} {2}", strBcmGnssDllPath, strXMLPath, strJobName);
+                // With example values this gives: "C:\x y\a.dll" glgps_main "C:\x y\cfg.xml" "Periodic",
+                // with the entry point between the DLL and the config path; the quotes keep a path
+                // with spaces one argument.
+                process.StartInfo.Arguments = String.Format(" \"{0}\" glgps_main \"{1}\" \"{2}\"", strBcmGnssDllPath, strXMLPath, strJobName);
 
                 process.EnableRaisingEvents = true;
                 

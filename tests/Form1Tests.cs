@@ -34,7 +34,8 @@ namespace GlgpsRunDll.Tests
             {
                 stored = Names.Select(n => key.GetValue(n)).ToArray();
             }
-            dir = Path.Combine(Path.GetTempPath(), "glgps" + Guid.NewGuid().ToString("N"));
+            // A space in the folder, as in "Program Files", must not split a path into two arguments.
+            dir = Path.Combine(Path.GetTempPath(), "glgps " + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             config = Path.Combine(dir, "BcmGnssConfig.xml");
             dll = Path.Combine(dir, "BcmGnss.dll");
@@ -113,9 +114,9 @@ namespace GlgpsRunDll.Tests
                 .Select(int.Parse).ToArray();
         }
 
-        static string CommandLine(int pid)
+        static string[] Arguments(int pid)
         {
-            return File.ReadAllText("/proc/" + pid + "/cmdline").TrimEnd('\0').Replace('\0', ' ');
+            return File.ReadAllText("/proc/" + pid + "/cmdline").TrimEnd('\0').Split('\0');
         }
 
         /// <summary>
@@ -182,8 +183,8 @@ namespace GlgpsRunDll.Tests
         {
             string opened = Path.Combine(dir, "opened");
             string xdgOpen = Path.Combine(dir, "xdg-open");
-            File.WriteAllText(xdgOpen, "#!/bin/sh\necho \"$@\" > " + opened + "\n");
-            Process.Start("chmod", "+x " + xdgOpen).WaitForExit();
+            File.WriteAllText(xdgOpen, "#!/bin/sh\necho \"$@\" > '" + opened + "'\n");
+            Process.Start("chmod", "+x \"" + xdgOpen + "\"").WaitForExit();
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
             try
@@ -232,9 +233,9 @@ namespace GlgpsRunDll.Tests
             Form1 form = Start();
 
             Assert.True(WaitFor(() => Runners(dir).Length == 1));
-            string command = runner + " " + dll + " glgps_main " + config + " Periodic";
-            Assert.Equal(command, CommandLine(Runners(dir)[0]));
-            Assert.Equal(command, form.Text);
+            string[] command = { runner, dll, "glgps_main", config, "Periodic" };
+            Assert.Equal(command, Arguments(Runners(dir)[0]));
+            Assert.Equal(string.Join(" ", command), form.Text);
             Assert.False(Find<Button>(form, "buttonStartStop").Enabled);
             Assert.True(Find<Button>(form, "buttonKill").Enabled);
             Assert.True(WaitFor(() => Find<TextBox>(form, "textBoxIdle").Text.Contains("RunDll is Running")));
@@ -277,15 +278,15 @@ namespace GlgpsRunDll.Tests
         {
             string other = Path.Combine(dir, "other.xml");
             File.Copy(config, other);
-            Process.Start(runner, dll + " glgps_main " + config + " Periodic");
-            Process.Start(runner, dll + " glgps_main " + other + " Periodic");
+            Process.Start(runner, "\"" + dll + "\" glgps_main \"" + config + "\" Periodic");
+            Process.Start(runner, "\"" + dll + "\" glgps_main \"" + other + "\" Periodic");
             Assert.True(WaitFor(() => Runners(dir).Length == 2));
             Form1 form = OpenForm();
 
             Find<Button>(form, "buttonForceKill").PerformClick();
 
             Assert.True(WaitFor(() => Runners(dir).Length == 1));
-            Assert.Contains(other, CommandLine(Runners(dir)[0]));
+            Assert.Contains(other, Arguments(Runners(dir)[0]));
         }
 
         [Fact]
@@ -307,7 +308,7 @@ namespace GlgpsRunDll.Tests
             Start(f => Find<ComboBox>(f, "comboBoxJobs").Text = "Typed");
 
             Assert.True(WaitFor(() => Runners(dir).Length == 1));
-            Assert.EndsWith(" glgps_main " + config + " Typed", CommandLine(Runners(dir)[0]));
+            Assert.Equal(new[] { "glgps_main", config, "Typed" }, Arguments(Runners(dir)[0]).Skip(2));
         }
 
         [Fact]
