@@ -25,6 +25,11 @@ namespace GlgpsRunDll
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            // The status timer would otherwise go on ticking into the closed window.
+            if (disposing && (timer != null))
+            {
+                timer.Dispose();
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -516,6 +516,9 @@ namespace GlgpsRunDll
 
                 // Create a new thread to run RunDll.
                 threadRunDllExecute = new Thread(new ThreadStart(StartRunDll));
+                // A background thread, so that closing the window ends the program while the
+                // runner still runs.
+                threadRunDllExecute.IsBackground = true;
 
                 // start the thread
                 if (threadRunDllExecute != null)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -328,6 +329,23 @@ namespace GlgpsRunDll.Tests
             WaitFor(() => clock.ElapsedMilliseconds > 5500);
 
             Assert.InRange(status.Lines.Count(l => l.Length > 0), 3, 5);
+        }
+
+        [Fact]
+        public void ClosingTheWindowWhileTheJobRunsStopsTheStatusAndLeavesNoThreadHoldingTheProgram()
+        {
+            Form1 form = Start();
+            Assert.True(WaitFor(() => Runners(dir).Length == 1));
+
+            form.Close();
+
+            // The program dies of a status tick on the closed window, and stays alive while a
+            // foreground thread waits for the runner; the test host hides both, so the form's own
+            // timer and thread are read.
+            BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+            var timer = (System.Threading.Timer)typeof(Form1).GetField("timer", own).GetValue(form);
+            Assert.Throws<ObjectDisposedException>(() => timer.Change(0, 1000));
+            Assert.True(((Thread)typeof(Form1).GetField("threadRunDllExecute", own).GetValue(form)).IsBackground);
         }
     }
 }
