@@ -48,16 +48,18 @@ namespace GlgpsRunDll
         public string ReadRegistry(string KeyName)
         {
             RegistryKey rk = baseRegistryKey;
-            RegistryKey sk1 = rk.OpenSubKey(subKey);
-            // A missing subkey returns null without going through ShowErrorMessage.
-            if (sk1 == null) return null;
-            // The name is upper-cased, matching WriteRegistry. A stored value that is not a string
-            // throws on the cast and yields null here.
-            try { return (string)sk1.GetValue(KeyName.ToUpper()); }
-            catch (Exception e)
+            using (RegistryKey sk1 = rk.OpenSubKey(subKey))
             {
-                ShowErrorMessage(e, "Reading registry " + KeyName.ToUpper());
-                return null;
+                // A missing subkey returns null without going through ShowErrorMessage.
+                if (sk1 == null) return null;
+                // The name is upper-cased, matching WriteRegistry. A stored value that is not a string
+                // throws on the cast and yields null here.
+                try { return (string)sk1.GetValue(KeyName.ToUpper()); }
+                catch (Exception e)
+                {
+                    ShowErrorMessage(e, "Reading registry " + KeyName.ToUpper());
+                    return null;
+                }
             }
         }
         #endregion
@@ -73,8 +75,10 @@ namespace GlgpsRunDll
                 RegistryKey rk = baseRegistryKey;
                 // CreateSubKey opens the subkey if it already exists, so writes work on first use
                 // too.
-                RegistryKey sk1 = rk.CreateSubKey(subKey);
-                sk1.SetValue(KeyName.ToUpper(), Value);
+                using (RegistryKey sk1 = rk.CreateSubKey(subKey))
+                {
+                    sk1.SetValue(KeyName.ToUpper(), Value);
+                }
                 return true;
             }
             catch (Exception e)
