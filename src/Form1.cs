@@ -90,6 +90,7 @@ namespace GlgpsRunDll
 
         private void UpdateExecutionComplete()
         {
+            bStart = false;
             buttonStartStop.Enabled = true;
             buttonKill.Enabled = false;
         }
@@ -319,9 +320,12 @@ namespace GlgpsRunDll
                 // Returns once the runner ends, whether it exits by itself or is terminated by a
                 // kill button.
                 process.WaitForExit();
+                process.Dispose();
             }
             catch (Exception ex)
             {
+                // A runner that can't be started leaves the buttons as they were before Start.
+                NotRunning();
             }
 
             return false;
@@ -401,6 +405,7 @@ namespace GlgpsRunDll
             {
                 // strRunDllPath follows through textBoxRunDLL_TextChanged.
                 textBoxRunDLL.Text = FileDialog.FileName;
+                registry.WriteRegistry("RunDllPath", textBoxRunDLL.Text);
             }
         }
 
@@ -494,8 +499,8 @@ namespace GlgpsRunDll
 
         public void StartRunDllProcess()
         {
-            // bStart stays true until a kill button resets it, so a second start cannot launch
-            // another runner meanwhile.
+            // bStart stays true until a kill button, or a runner that fails to start, resets it,
+            // so a second start cannot launch another runner meanwhile.
             if (!bStart)
             {
                 bStart = true;
@@ -590,6 +595,7 @@ namespace GlgpsRunDll
             catch (Exception ex)
             {
             }
+            udpClient.Close();
         }
 
         /// <summary>
