@@ -32,7 +32,7 @@ namespace GlgpsRunDll
 
         public Form1()
         {
-            processHandle = (IntPtr)0;
+            processHandle = IntPtr.Zero;
             lprocessID = 0;
             strRunDllPath = "";
             strXMLPath = "";
@@ -286,30 +286,18 @@ namespace GlgpsRunDll
         {
             try
             {
-                StringBuilder sbCommandLine = new StringBuilder();
-                string sysPath = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
-
-                sysPath += @"\System32\Drivers\UMDF\";
-
                 process = new Process();
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.StartInfo.UseShellExecute = true;
                 process.StartInfo.CreateNoWindow = true;
 
-                string strExec = strRunDllPath;
-
-                process.StartInfo.FileName = strExec;
+                process.StartInfo.FileName = strRunDllPath;
                 // With example values this gives: "C:\x y\a.dll" glgps_main "C:\x y\cfg.xml" "Periodic",
                 // with the entry point between the DLL and the config path; the quotes keep a path
                 // with spaces one argument.
                 process.StartInfo.Arguments = String.Format(" \"{0}\" glgps_main \"{1}\" \"{2}\"", strBcmGnssDllPath, strXMLPath, strJobName);
 
                 process.EnableRaisingEvents = true;
-                
-                String.Format("{0} {1} glgps_main {2} {3}", strExec, 
-                    strBcmGnssDllPath,
-                    strXMLPath,
-                    strJobName);
 
                 process.Start();
 
@@ -505,7 +493,7 @@ namespace GlgpsRunDll
             {
                 bStart = true;
 
-                // Disable start bottun
+                // Disable start button
                 buttonStartStop.Enabled = false;
                 buttonKill.Enabled = true;
    
