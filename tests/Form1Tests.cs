@@ -339,9 +339,9 @@ namespace GlgpsRunDll.Tests
 
             form.Close();
 
-            // The program dies of a status tick on the closed window, and stays alive while a
-            // foreground thread waits for the runner; the test host hides both, so the form's own
-            // timer and thread are read.
+            // A status tick on the closed window would end the program, and a foreground thread
+            // waiting for the runner would keep it alive; the test host hides both, so the form's
+            // own timer and thread are read.
             BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
             var timer = (System.Threading.Timer)typeof(Form1).GetField("timer", own).GetValue(form);
             Assert.Throws<ObjectDisposedException>(() => timer.Change(0, 1000));
